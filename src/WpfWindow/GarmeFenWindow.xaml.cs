@@ -235,9 +235,9 @@ namespace Resto.Front.Api.ObvoVel.WpfWindow
                 // finished, and on for any other status.
                 switch (status)
                 {
-                    case EnumOperationStatuses.SendingRequest:
-                    case EnumOperationStatuses.ExecutionCompleted:
-                    case EnumOperationStatuses.ExecutionStarted:
+                    case EnumOperationStatuses.Request:
+                    case EnumOperationStatuses.Response:
+                    case EnumOperationStatuses.Connection:
                     case EnumOperationStatuses.Printing:
                     case EnumOperationStatuses.OperationFinished:
                         {
