@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Linq;
 using Resto.Front.Api.ObvoVel.External;
 using Resto.Front.Api.ObvoVel.External.Enums;
+using Resto.Front.Api.ObvoVel.Resources;
 using Xunit;
 
 namespace Resto.Front.Api.ObvoVel.Tests
@@ -42,6 +43,10 @@ namespace Resto.Front.Api.ObvoVel.Tests
 
                 Assert.Equal(new[] { 10001, 10002, 10003, 10004 }, GarmeFenMenu.PluginScreenMenu.Select(item => item.Id));
                 Assert.Equal(menu, GarmeFenMenu.PluginScreenMenu.Select(item => item.Name));
+
+                Assert.All(typeof(Language).GetProperties().Where(property => property.PropertyType == typeof(string)),
+                    property => Assert.False(string.IsNullOrEmpty((string)property.GetValue(null)), property.Name));
+                Assert.Contains("05", string.Format(Language.PaymentActionFailedWithBankCode, "05"));
             }
             finally
             {
