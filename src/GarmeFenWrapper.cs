@@ -23,6 +23,12 @@ namespace Resto.Front.Api.ObvoVel
 		private LibraryConfiguration LibraryConfiguration;
 
 		/// <summary>
+		/// The copy last handed to the library. Dispose clears only the instance field, so the
+		/// delegates that native code still holds stay referenced until the next registration.
+		/// </summary>
+		private static LibraryConfiguration RegisteredConfiguration;
+
+		/// <summary>
 		/// This is static, so it is shared by every instance. The library polls it through
 		/// ContinuePointer. Setting it false makes the next poll abort the running operation.
 		/// </summary>
@@ -73,7 +79,7 @@ namespace Resto.Front.Api.ObvoVel
 				onStatusPtr = StatusPointer,
 				onContinuePtr = ContinuePointer
 			};
-			LibCashReg.ConfigureLibrary(LibraryConfiguration);
+			LibCashReg.ConfigureLibrary(RegisteredConfiguration = LibraryConfiguration);
 			PluginContext.Log.Debug("Configuration to libcashreg.dll added.");
 			PluginContext.Log.Debug("GarmeFenWrapper.LoadGarmeFenConfiguration :: finished.");
 		}

@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Resto.Front.Api.ObvoVel.External;
 using Resto.Front.Api.ObvoVel.External.Enums;
 using Resto.Front.Api.ObvoVel.External.JSON;
@@ -93,6 +94,12 @@ namespace Resto.Front.Api.ObvoVel.Tests
             Assert.Equal("1", Run(wrapper.Purchase(5m)).Code);
             Assert.Contains(EnumOperationStatuses.Aborted, statuses);
             Assert.Empty(slips);
+
+            // A disposed wrapper's callbacks stay with the library and answer abort.
+            new GarmeFenWrapper().Dispose();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.Equal("1", Run(wrapper.Purchase(5m)).Code);
         }
 
         [Fact]
@@ -138,6 +145,7 @@ namespace Resto.Front.Api.ObvoVel.Tests
         public void AnEmptyMethodInTheReplyReadsAsUnknown()
         {
             Assert.Equal(EnumOperationOnTerminal.Unknown, JsonConvert.DeserializeObject<RunOperationOnTerminalClass>("{\"method\":\"\"}").Method);
+            Assert.Equal(EnumOperationOnTerminal.Unknown, JToken.Parse("{\"Method\":\"\"}").ToObject<PaymentAnswerParameters>().Method);
         }
     }
 }

@@ -65,7 +65,7 @@ namespace Resto.Front.Api.ObvoVel.External.JSON
 		/// here, but Purchase for Operation.
 		/// </summary>
 		[JsonProperty("Method")]
-		[JsonConverter(typeof(StringEnumConverter))]
+		[JsonConverter(typeof(EnrollmentStateEnumConverter))]
 		[System.ComponentModel.DefaultValue(EnumOperationOnTerminal.Unknown)]
 		public EnumOperationOnTerminal Method { get; set; }
 
