@@ -209,7 +209,7 @@ namespace Resto.Front.Api.ObvoVel
             log.Debug("Window ShowDialogToTransaction closed.");
 
             // A nonzero terminal error code rejects the payment with the code and its message.
-            if (runOperationOnTerminalClass.Error != null && runOperationOnTerminalClass.Error.Code != 0)
+            if (runOperationOnTerminalClass?.Error != null && runOperationOnTerminalClass.Error.Code != 0)
             {
                 throw new PaymentActionFailedException($"{runOperationOnTerminalClass.Error.Code} {runOperationOnTerminalClass.Error.Message}");
             }
@@ -218,7 +218,7 @@ namespace Resto.Front.Api.ObvoVel
             // response code.
             if (runOperationOnTerminalClass == null || runOperationOnTerminalClass?.ParamsAnswer?.Code.Equals("1") == true)
             {
-                throw new PaymentActionFailedException(String.Format(Resources.Language.PaymentActionFailedWithBankCode, runOperationOnTerminalClass.ParamsAnswer.HostRc));
+                throw new PaymentActionFailedException(String.Format(Resources.Language.PaymentActionFailedWithBankCode, runOperationOnTerminalClass?.ParamsAnswer?.HostRc));
             }
 
             // The PAN is recorded for reports. The whole answer is saved as rollback data, and
@@ -246,14 +246,14 @@ namespace Resto.Front.Api.ObvoVel
 
 
             var runOperationOnTerminalClass = ShowDialogToTransaction(EnumOperations.Refund, sum, data.Rrn);
-            if (runOperationOnTerminalClass.Error != null && runOperationOnTerminalClass.Error.Code != 0)
+            if (runOperationOnTerminalClass?.Error != null && runOperationOnTerminalClass.Error.Code != 0)
             {
                 throw new PaymentActionFailedException($"{runOperationOnTerminalClass.Error.Code} {runOperationOnTerminalClass.Error.Message}");
             }
 
             if (runOperationOnTerminalClass == null ||  runOperationOnTerminalClass.ParamsAnswer?.Code.Equals("1") == true)
             {
-                throw new PaymentActionFailedException(String.Format(Resources.Language.PaymentActionFailedWithBankCode, runOperationOnTerminalClass.ParamsAnswer.HostRc));
+                throw new PaymentActionFailedException(String.Format(Resources.Language.PaymentActionFailedWithBankCode, runOperationOnTerminalClass?.ParamsAnswer?.HostRc));
             }
 
         }

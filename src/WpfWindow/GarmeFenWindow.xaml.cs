@@ -204,6 +204,17 @@ namespace Resto.Front.Api.ObvoVel.WpfWindow
                     // returns only once the slip has been sent.
                     Close();
                 });
+            }).ContinueWith(task =>
+            {
+                // A failure in the terminal call or in parsing its answer closes the window with
+                // no result, so the caller reports a failed operation.
+                if (task.IsFaulted)
+                {
+                    PluginContext.Log.Error($"Operation on the terminal failed: {task.Exception.GetBaseException().Message}");
+                    RunOperationOnTerminalClassResult = null;
+                    WindowResult = false;
+                    this.Dispatcher.Invoke(() => Close());
+                }
             });
         }
 
