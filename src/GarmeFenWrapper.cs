@@ -119,9 +119,10 @@ namespace Resto.Front.Api.ObvoVel
 		public static void SetPaths(string pathDll, string simplePathDll)
 		{
 			PluginContext.Log.Debug("GarmeFenWrapper.SetPaths :: started.");
+			IntPtr ptr = IntPtr.Zero;
 			try
 			{
-				IntPtr ptr = Marshal.StringToHGlobalAnsi(pathDll);
+				ptr = Marshal.StringToHGlobalAnsi(pathDll);
 				StringView config_path = default(StringView);
 				config_path.ptr = ptr;
 				// Length counts characters, which equals the ANSI byte count only while each
@@ -129,10 +130,14 @@ namespace Resto.Front.Api.ObvoVel
 				config_path.length = (uint)pathDll.Length;
 				StringView logger_path = config_path;
 				LibCashReg.SetPaths(config_path, logger_path);
-				Marshal.FreeHGlobal(ptr);
 			}
-			catch
+			catch (Exception ex)
 			{
+				PluginContext.Log.Error($"GarmeFenWrapper.SetPaths :: failed. {ex.Message}");
+			}
+			finally
+			{
+				Marshal.FreeHGlobal(ptr);
 			}
 			PluginContext.Log.Debug("Path to cashreg_config.ini : .\\" + simplePathDll + "\\");
 			PluginContext.Log.Debug("Path to cashreg logs       : .\\" + simplePathDll + "\\");
