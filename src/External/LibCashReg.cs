@@ -52,16 +52,16 @@ namespace Resto.Front.Api.ObvoVel.External
 		[SecurityCritical]
 		internal static extern int RtlGetVersion(ref OSVERSIONINFOEX versionInfo);
 
-		[DllImport("libcashreg.dll", ExactSpelling = true, EntryPoint = "ConfigureLibrary")]
+		[DllImport(DllName, ExactSpelling = true, EntryPoint = "ConfigureLibrary")]
 		public static extern void ConfigureLibrary(LibraryConfiguration libraryConfiguration);
 
-		[DllImport("libcashreg.dll", ExactSpelling = true, EntryPoint = "SetPaths")]
+		[DllImport(DllName, ExactSpelling = true, EntryPoint = "SetPaths")]
 		public static extern void SetPaths(StringView config_path, StringView logger_path);
 
 		/// <summary>
 		/// Request and response are JSON-RPC text, each passed as a pointer plus a length.
 		/// </summary>
-		[DllImport("libcashreg.dll", ExactSpelling = true, EntryPoint = "RunOperationOnTerminal")]
+		[DllImport(DllName, ExactSpelling = true, EntryPoint = "RunOperationOnTerminal")]
 		public static extern StringView RunOperationOnTerminal(StringView command);
 	}
 }
