@@ -171,7 +171,7 @@ namespace Resto.Front.Api.ObvoVel
 				ParamsJToken = JToken.FromObject(new PurchaseCancelOperationParameters
 				{
 					Operation = EnumOperations.Purchase,
-					Amount = $"{(int)(sum * (decimal)(int)Math.Pow(10.0, exponent))}",
+					Amount = $"{(int)(sum * (int)Math.Pow(10.0, exponent))}",
 					Currency = new PurchaseCancelOperationParametersCurrency
 					{
 						Code = Settings.Default.CurrencyCode,
@@ -207,7 +207,7 @@ namespace Resto.Front.Api.ObvoVel
 			runOperationOnTerminalClass.ParamsJToken = JToken.FromObject(new PurchaseCancelOperationParameters
 			{
 				Operation = EnumOperations.Cancel,
-				Amount = $"{(int)(sum * (decimal)(int)Math.Pow(10.0, exponent))}",
+				Amount = $"{(int)(sum * (int)Math.Pow(10.0, exponent))}",
 				Currency = new PurchaseCancelOperationParametersCurrency
 				{
 					Code = Settings.Default.CurrencyCode,
@@ -215,7 +215,7 @@ namespace Resto.Front.Api.ObvoVel
 					Exp = $"{exponent}"
 				},
 				Rrn = RRN,
-				AmountOriginal = $"{(int)(sum * (decimal)(int)Math.Pow(10.0, exponent))}"
+				AmountOriginal = $"{(int)(sum * (int)Math.Pow(10.0, exponent))}"
 			});
 			PluginContext.Log.Debug("GarmeFenWrapper.Cancel :: finished.");
 			return runOperationOnTerminalClass;
@@ -234,7 +234,7 @@ namespace Resto.Front.Api.ObvoVel
 			runOperationOnTerminalClass.ParamsJToken = JToken.FromObject(new PurchaseCancelOperationParameters
 			{
 				Operation = EnumOperations.Refund,
-				Amount = $"{(int)(sum * (decimal)(int)Math.Pow(10.0, exponent))}",
+				Amount = $"{(int)(sum * (int)Math.Pow(10.0, exponent))}",
 				Currency = new PurchaseCancelOperationParametersCurrency
 				{
 					Code = Settings.Default.CurrencyCode,
@@ -242,7 +242,7 @@ namespace Resto.Front.Api.ObvoVel
 					Exp = $"{exponent}"
 				},
 				Rrn = RRN,
-				AmountOriginal = $"{(int)(sum * (decimal)(int)Math.Pow(10.0, exponent))}"
+				AmountOriginal = $"{(int)(sum * (int)Math.Pow(10.0, exponent))}"
 			});
 			PluginContext.Log.Debug("GarmeFenWrapper.Refund :: finished.");
 			return runOperationOnTerminalClass;
