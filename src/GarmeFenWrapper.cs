@@ -104,9 +104,9 @@ namespace Resto.Front.Api.ObvoVel
 		/// </summary>
 		private void PrintPointer(StringView line)
 		{
-			byte[] array = new byte[line.length];
-			Marshal.Copy(line.ptr, array, 0, (int)line.length);
-			string text = Encoding.UTF8.GetString(array);
+			byte[] bytes = new byte[line.length];
+			Marshal.Copy(line.ptr, bytes, 0, (int)line.length);
+			string text = Encoding.UTF8.GetString(bytes);
 			PluginContext.Log.Debug("PrintPointer :\n" + text);
 			this.PrintPointerEvent?.Invoke(text);
 		}
@@ -294,22 +294,22 @@ namespace Resto.Front.Api.ObvoVel
 		{
 			PluginContext.Log.Debug("GarmeFenWrapper.RunOperationOnTerminal :: started.");
 			RunOperationOnTerminalClass runOperationOnTerminalClass = null;
-			IntPtr intPtr = IntPtr.Zero;
+			IntPtr requestPtr = IntPtr.Zero;
 			try
 			{
-				string text = JsonConvert.SerializeObject(operationOnTerminalRequest);
-				PluginContext.Log.Debug("GarmeFenWrapper.RunOperationOnTerminal :: RequestString\n" + text + ".");
-				intPtr = Marshal.StringToHGlobalAnsi(text);
+				string requestString = JsonConvert.SerializeObject(operationOnTerminalRequest);
+				PluginContext.Log.Debug("GarmeFenWrapper.RunOperationOnTerminal :: RequestString\n" + requestString + ".");
+				requestPtr = Marshal.StringToHGlobalAnsi(requestString);
 				StringView command = new StringView
 				{
-					ptr = intPtr,
-					length = (uint)text.Length
+					ptr = requestPtr,
+					length = (uint)requestString.Length
 				};
-				StringView stringView = LibCashReg.RunOperationOnTerminal(command);
+				StringView responseView = LibCashReg.RunOperationOnTerminal(command);
 				// The reply is decoded as ANSI, using the length reported by the library.
-				string text2 = Marshal.PtrToStringAnsi(stringView.ptr, (int)stringView.length);
-				PluginContext.Log.Debug("GarmeFenWrapper.RunOperationOnTerminal :: ResponseString\n" + text2 + ".");
-				runOperationOnTerminalClass = JsonConvert.DeserializeObject<RunOperationOnTerminalClass>(text2);
+				string responseString = Marshal.PtrToStringAnsi(responseView.ptr, (int)responseView.length);
+				PluginContext.Log.Debug("GarmeFenWrapper.RunOperationOnTerminal :: ResponseString\n" + responseString + ".");
+				runOperationOnTerminalClass = JsonConvert.DeserializeObject<RunOperationOnTerminalClass>(responseString);
 				if (runOperationOnTerminalClass.Error != null)
 				{
 					throw new Exception($"{runOperationOnTerminalClass.Error.Code} {runOperationOnTerminalClass.Error.Message}");
@@ -325,9 +325,9 @@ namespace Resto.Front.Api.ObvoVel
 			{
 				// The request buffer is freed even when the call throws. The zero check covers a
 				// failure before allocation.
-				if (intPtr != IntPtr.Zero)
+				if (requestPtr != IntPtr.Zero)
 				{
-					Marshal.FreeHGlobal(intPtr);
+					Marshal.FreeHGlobal(requestPtr);
 				}
 			}
 			return runOperationOnTerminalClass;
