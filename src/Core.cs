@@ -280,7 +280,7 @@ namespace Resto.Front.Api.ObvoVel
         /// Sets up the dialog as a borderless, topmost window outside the taskbar. It then shows
         /// the dialog modally on the current thread, and this call returns only after it closes.
         /// </summary>
-        private void entryPointExtensionData(Window window)
+        private void showEmbeddedDialog(Window window)
         {
             window.Topmost = true;
             window.ResizeMode = ResizeMode.NoResize;
@@ -336,16 +336,16 @@ namespace Resto.Front.Api.ObvoVel
             window.ShowDialog();
         }
         
-        void EntryPointToSearch(EnumOperationOnTerminal enumMethod)
+        void EntryPointToTransaction(EnumOperationOnTerminal enumMethod)
         {
             window = new GarmeFenWindow(enumMethod);
-            entryPointExtensionData(window);
+            showEmbeddedDialog(window);
         }
 
-        void EntryPointToSearch(EnumOperations enumOperations, decimal sum, string rrn = "")
+        void EntryPointToTransaction(EnumOperations enumOperations, decimal sum, string rrn = "")
         {
             window = new GarmeFenWindow(enumOperations, sum, rrn);
-            entryPointExtensionData(window);
+            showEmbeddedDialog(window);
         }
 
         RunOperationOnTerminalClass RunWindowThread(ThreadStart entryPoint)
@@ -365,12 +365,12 @@ namespace Resto.Front.Api.ObvoVel
 
         public RunOperationOnTerminalClass ShowDialogToTransaction(EnumOperationOnTerminal enumOperations)
         {
-            return RunWindowThread(() => EntryPointToSearch(enumOperations));
+            return RunWindowThread(() => EntryPointToTransaction(enumOperations));
         }
 
         public RunOperationOnTerminalClass ShowDialogToTransaction(EnumOperations enumOperations, decimal sum, string rrn = "")
         {
-            return RunWindowThread(() => EntryPointToSearch(enumOperations, sum, rrn));
+            return RunWindowThread(() => EntryPointToTransaction(enumOperations, sum, rrn));
         }
         
 
@@ -473,21 +473,21 @@ namespace Resto.Front.Api.ObvoVel
 
             var doc = new XElement("doc");
 
-            var lmodStr = new List<string>();
+            var printLines = new List<string>();
             foreach (var part in splitValue)
             {
                 // Lines of 40 characters or fewer are kept whole. Longer ones are cut into
                 // 32-character pieces, so a 50-character line prints as 32 and 18.
                 if (part.Length > 40)
                 {
-                    var lmod = part.GetChunks(32);
-                    lmodStr.AddRange(lmod);
+                    var chunks = part.GetChunks(32);
+                    printLines.AddRange(chunks);
 
                 }
                 else
-                    lmodStr.Add(part);
+                    printLines.Add(part);
             }
-            foreach (var part in lmodStr)
+            foreach (var part in printLines)
             {
 
 
