@@ -27,7 +27,7 @@ namespace Resto.Front.Api.ObvoVel.WpfWindow
         /// Used only for refund and cancel; it stays empty for purchase.
         /// </summary>
         private string RRN; //при возврате
-        public string longString = string.Empty;
+        public string slipText = string.Empty;
 
         #region Инициализация окна
         public GarmeFenWindow()
@@ -194,9 +194,9 @@ namespace Resto.Front.Api.ObvoVel.WpfWindow
                     tblStatusMessage.Text = PluginHelpers.ConvertStatus(EnumOperationStatuses.Printing);
                     // Slips are printed once, in one batch, after the operation ends, rather than
                     // as each piece arrives.
-                    if (!string.IsNullOrEmpty(longString))
+                    if (!string.IsNullOrEmpty(slipText))
                     {
-                        PluginHelpers.PrintData(longString);
+                        PluginHelpers.PrintData(slipText);
                     }
 
                     PluginContext.Log.Debug($"Closing window.");
@@ -218,18 +218,18 @@ namespace Resto.Front.Api.ObvoVel.WpfWindow
             });
         }
 
-        private object lockLongPrinter = new object();
+        private object slipTextLock = new object();
 
         //Получение данных для печати
         private void GarmeFenWrapper_PrintPointerEventList(string text)
         {
             PluginContext.Log.Debug($"GarmeFenWrapper_PrintPointerEventList started.");
             // The wrapper may raise print events from other threads, so appends are locked.
-            lock (lockLongPrinter)
+            lock (slipTextLock)
             {
                 // Each slip piece is followed by blank lines, which separate slips inside the one
                 // printed text.
-                longString += text + "\n\r\n\r";
+                slipText += text + "\n\r\n\r";
             }
 
             PluginContext.Log.Debug($"GarmeFenWrapper_PrintPointerEventList finished.");
